@@ -23,7 +23,7 @@ namespace MusicDownloader.Tests
                 using (NetworkStream stream = client.GetStream())
                 {
                     StreamReader request = new StreamReader(stream);
-                    while (request.ReadLine() != "") { }
+                    while (!string.IsNullOrEmpty(request.ReadLine())) { }
                     byte[] head = Encoding.ASCII.GetBytes("HTTP/1.0 200 OK\r\nContent-Length: " + body.Length + "\r\nConnection: close\r\n\r\n");
                     stream.Write(head, 0, head.Length);
                     stream.Write(body, 0, body.Length);
