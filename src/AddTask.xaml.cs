@@ -35,8 +35,10 @@ namespace MusicDownloader
         /// </summary>
         private void GetAlbumPicture()
         {
+            // A newer LoadWindow replaces thread; results this lookup already queued are then dropped.
+            Thread self = Thread.CurrentThread;
             string urll = "http://api.douban.com/music/subjects?start-index=1&max-results=1&apikey=YOUR_DOUBAN_API_KEY&q=";
-            urll += albumname;
+            urll += Web.Encode(albumname);
             String code = Web.GetPageHTMLSource(urll);
             this.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new ThreadStart(delegate
             {
@@ -51,6 +53,8 @@ namespace MusicDownloader
                 {
                     this.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new ThreadStart(delegate
                     {
+                       if (thread != self)
+                           return;
                        // Swaps "/spic/" for "/lpic/" so the saved cover uses the large-image path,
                        // while the preview below keeps the matched small-image URL.
                        picurl =  regex.Match(code).Groups["data"].Value.Replace("/spic/", "/lpic/");
@@ -70,7 +74,10 @@ namespace MusicDownloader
         public void LoadWindow()
         {
             if (albumname == null)
+            {
                 Close();
+                return;
+            }
             // Stops a lookup still running from a previous song so its late result cannot
             // overwrite the cover for the new one.
             if (thread != null&&thread.IsAlive)
@@ -106,10 +113,11 @@ namespace MusicDownloader
     {
         public static string GetPageHTMLSource(string url)
         {
+            Stream response = null;
             try
             {
                WebClient MyWebClient = new WebClient();
-               Stream response = MyWebClient.OpenRead(url);
+               response = MyWebClient.OpenRead(url);
                // Pages are read as GB2312; lines are joined without newlines, which the
                // single-line regex relies on.
                StreamReader MyStreamReader = new StreamReader(response, Encoding.GetEncoding("gb2312"));
@@ -127,6 +135,12 @@ namespace MusicDownloader
                 // Any failure yields an empty string, which simply fails the regex and keeps the
                 // placeholder image.
                 return "";
+            }
+            finally
+            {
+                // Also closes the response when a read fails, so its connection is not held.
+                if (response != null)
+                    response.Close();
             }
         }
 
