@@ -37,9 +37,9 @@ namespace MusicDownloader
         {
             // A newer LoadWindow replaces thread; results this lookup already queued are then dropped.
             Thread self = Thread.CurrentThread;
-            string urll = "http://api.douban.com/music/subjects?start-index=1&max-results=1&apikey=YOUR_DOUBAN_API_KEY&q=";
-            urll += Web.Encode(albumname);
-            String code = Web.GetPageHTMLSource(urll);
+            string url = "http://api.douban.com/music/subjects?start-index=1&max-results=1&apikey=YOUR_DOUBAN_API_KEY&q=";
+            url += Web.Encode(albumname);
+            String code = Web.GetPageHTMLSource(url);
             this.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new ThreadStart(delegate
             {
                 // Queued before any match is tried, so the placeholder shows first and a later
